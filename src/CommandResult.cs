@@ -35,9 +35,8 @@ namespace AppService.Frameworks.Validation
         /// </summary>
         public bool IsSuccess
         {
-            // A result counts as a success only while its validation list is empty, so adding an
-            // error to a success result turns it into a failure.
-            get => _isSuccess && ValidationResult.IsValid;
+            // A success may carry warnings in its validation list and stays a success.
+            get => _isSuccess;
             protected set => _isSuccess = value;
         }
 
@@ -201,8 +200,8 @@ namespace AppService.Frameworks.Validation
                 return string.Empty;
             }
 
-            // Numbering starts at 0, so two errors read "0. first" and "1. second".
-            var results = string.Join(Environment.NewLine, ValidationResult.Errors.Select((y, i) => i + ". " + y.ErrorMessage));
+            // Numbering starts at 1, so two errors read "1. first" and "2. second".
+            var results = string.Join(Environment.NewLine, ValidationResult.Errors.Select((y, i) => (i + 1) + ". " + y.ErrorMessage));
 
             return string.Format("Errors in {0}:{1}{2}", GetType().CSharpName(), Environment.NewLine, results);
         }

@@ -116,8 +116,7 @@ namespace AppService.Frameworks.Validation.ModelMetadata
 
         /// <summary>
         /// Clears the shared cache for every instance of this T, but only this instance's list.
-        /// _fieldsLoaded stays true, so this instance returns an empty list from now on, while the
-        /// next new instance rebuilds the cache.
+        /// The next read of Fields on this instance loads the rules again.
         /// </summary>
         public void ResetFields()
         {
@@ -125,6 +124,7 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             ConstantFields = null;
             // Remove all loaded fields
             _fields.RemoveAll(e => true);
+            _fieldsLoaded = false;
         }
 
         /// <summary>

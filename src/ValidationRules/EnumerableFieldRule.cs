@@ -63,7 +63,7 @@ namespace AppService.Frameworks.Validation.ValidationRules
             var elementValidator = validatorFactory.GetValidator<TElement>();
             if (elementValidator != null)
             {
-                ((IRuleBuilderInitial<T, IEnumerable<TElement>>)validator.RuleFor(this.Expression)).SetCollectionValidator(elementValidator);
+                ((IRuleBuilderInitial<T, IEnumerable<TElement>>)validator.RuleFor(this.Expression)).ForEach(element => element.SetValidator(elementValidator));
             }
 
             return ruleBuilder;

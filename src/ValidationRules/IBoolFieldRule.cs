@@ -1,0 +1,9 @@
+namespace AppService.Frameworks.Validation.ValidationRules
+{
+	/// <summary>
+	/// Bool rule; copies read only IsRequired.
+	/// </summary>
+	public interface IBoolFieldRule : IFieldRule
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace AppService.Frameworks.Validation.ValidationRules
+{
+	/// <summary>
+	/// Enum rule; copies read only IsRequired.
+	/// </summary>
+	public interface IEnumFieldRule : IFieldRule
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace AppService.Frameworks.Validation.ValidationRules
+{
+	/// <summary>
+	/// Guid rule; copies read only IsRequired.
+	/// </summary>
+	public interface IGuidFieldRule : IFieldRule
+	{
+	}
+}
