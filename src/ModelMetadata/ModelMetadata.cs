@@ -320,11 +320,10 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
             if (otherRule is IEnumerableFieldRule)
             {
-                // Takes the first generic argument as the element type, so TProp and TPropOther
-                // must be closed generic types such as List<X>. An array or a non-generic
-                // collection has no generic arguments, so indexing into them fails.
-                var destElementType = typeof(TProp).GenericTypeArguments[0];
-                var srcElementType = typeof(TPropOther).GenericTypeArguments[0];
+                // The element type is the argument of the IEnumerable<X> that the property type
+                // implements (or is), so arrays, lists and dictionaries all clone.
+                var destElementType = (typeof(TProp).GetInterface("IEnumerable`1") ?? typeof(TProp)).GenericTypeArguments[0];
+                var srcElementType = (typeof(TPropOther).GetInterface("IEnumerable`1") ?? typeof(TPropOther)).GenericTypeArguments[0];
                 // Reflection is needed because the element types are only known at run time. The
                 // lookup is by method name, so renaming CloneEnumerableRule or adding an overload
                 // of it breaks this call.

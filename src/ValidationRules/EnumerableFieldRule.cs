@@ -60,10 +60,18 @@ namespace AppService.Frameworks.Validation.ValidationRules
             }
 
             // If the factory has no validator for TElement, the elements themselves go unchecked.
+            // The property is read as IEnumerable<TElement>, so a collection of any type, a struct
+            // one included, gets its elements checked, under the same condition as the other checks.
             var elementValidator = validatorFactory.GetValidator<TElement>();
             if (elementValidator != null)
             {
-                ((IRuleBuilderInitial<T, IEnumerable<TElement>>)validator.RuleFor(this.Expression)).ForEach(element => element.SetValidator(elementValidator));
+                var elements = System.Linq.Expressions.Expression.Lambda<Func<T, IEnumerable<TElement>>>(
+                    System.Linq.Expressions.Expression.Convert(this.Expression.Body, typeof(IEnumerable<TElement>)), this.Expression.Parameters);
+                var elementRule = validator.RuleFor(elements).ForEach(element => element.SetValidator(elementValidator));
+                if (this._conditionFunc != null)
+                {
+                    elementRule.When(this._conditionFunc);
+                }
             }
 
             return ruleBuilder;

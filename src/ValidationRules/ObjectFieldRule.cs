@@ -44,12 +44,12 @@ namespace AppService.Frameworks.Validation.ValidationRules
 
         public override IRuleBuilder<T, TObject> BindToValidator(DralanoAbstractValidator<T> validator, IValidatorFactory validatorFactory, IRuleBuilder<T, TObject> ruleBuilder)
         {
-            // If the factory has no validator for TObject, the nested object goes unchecked. This
-            // chain is also not gated by the condition.
+            // If the factory has no validator for TObject, the nested object goes unchecked. Like
+            // every other check, this chain is gated by the condition.
             IValidator<TObject> objectValidator = validatorFactory.GetValidator<TObject>();
             if (objectValidator != null)
             {
-                validator.RuleFor(this.Expression).SetValidator(objectValidator);
+                this.TryApplyWhen(validator.RuleFor(this.Expression).SetValidator(objectValidator));
             }
 
             return ruleBuilder;

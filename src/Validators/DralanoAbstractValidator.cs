@@ -3,12 +3,14 @@ using FluentValidation;
 using FluentValidation.Results;
 using System;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace AppService.Frameworks.Validation.Validators
 {
     /// <summary>
     /// Validator whose rules come from stored model metadata, added once on the first call to
-    /// Validate rather than in the constructor.
+    /// Validate or ValidateAsync rather than in the constructor.
     /// </summary>
     public class DralanoAbstractValidator<T> : AbstractValidator<T>
     {
@@ -43,6 +45,26 @@ namespace AppService.Frameworks.Validation.Validators
             }
 
             return base.Validate(context);
+        }
+
+        /// <summary>
+        /// The asynchronous path builds the rules the same way before running them.
+        /// </summary>
+        public override Task<FluentValidation.Results.ValidationResult> ValidateAsync(ValidationContext<T> context, CancellationToken cancellation = default)
+        {
+            if (!_rulesBuilt)
+            {
+                lock (_rulesLock)
+                {
+                    if (!_rulesBuilt)
+                    {
+                        BuildRulesFromModelMetadata();
+                        _rulesBuilt = true;
+                    }
+                }
+            }
+
+            return base.ValidateAsync(context, cancellation);
         }
 
         /// <summary>

@@ -34,10 +34,10 @@ namespace AppService.Frameworks.Validation.Tests
             var metadata = new InMemoryRepository().GetModelMetadata<Order>();
 
             Assert.Equal(
-                "Name Qty Priority Total Placed Shipped Paid Gift Id Ref Colour Rank Points Customer Lines Discount",
+                "Name Qty Priority Total Placed Shipped Paid Gift Id Ref Colour Rank Points Customer Lines Extras Discount",
                 string.Join(" ", metadata.Fields.Select(f => f.FieldName)));
             Assert.Equal(
-                "String Integer Short Long DateTime NullableDateTime Bool NullableBool Guid NullableGuid Enum NullableShort NullableLong Object Enumerable NullableInteger",
+                "String Integer Short Long DateTime NullableDateTime Bool NullableBool Guid NullableGuid Enum NullableShort NullableLong Object Enumerable Enumerable NullableInteger",
                 string.Join(" ", metadata.Fields.Select(f => f.GetType().Name.Split("FieldRule")[0])));
             Assert.Equal(10, ((IntegerFieldRule<Order>)metadata.FindRuleByProperty(o => o.Qty)).Maximum);
             Assert.Null(metadata.FindRuleByProperty(o => o.Customer.Name));

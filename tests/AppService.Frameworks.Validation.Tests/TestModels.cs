@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using AppService.Frameworks.Validation.ModelMetadata;
 using AppService.Frameworks.Validation.Repositories;
 using AppService.Frameworks.Validation.Validators;
@@ -41,6 +42,7 @@ namespace AppService.Frameworks.Validation.Tests
         public long? Points { get; set; }
         public Customer Customer { get; set; } = new Customer { Name = "Ann", Age = 30 };
         public List<Line> Lines { get; set; } = new List<Line> { new Line { Qty = 1 } };
+        public ImmutableArray<Line> Extras { get; set; } = ImmutableArray<Line>.Empty;
     }
 
     /// <summary>
@@ -116,8 +118,9 @@ namespace AppService.Frameworks.Validation.Tests
             AddEnumRule(o => o.Colour).IsRequired = true;
             AddRule(o => o.Rank);
             AddRule(o => o.Points);
-            AddRule(o => o.Customer).IsRequired = true;
-            AddRule<List<Line>, Line>(o => o.Lines);
+            AddRule(o => o.Customer, o => o.Paid).IsRequired = true;
+            AddRule<List<Line>, Line>(o => o.Lines, o => o.Paid);
+            AddRule<ImmutableArray<Line>, Line>(o => o.Extras).AllowsEmpty = true;
         }
 
         protected override void LoadDynamicFields(IRequiredFieldsRepository requiredFieldsRepository)

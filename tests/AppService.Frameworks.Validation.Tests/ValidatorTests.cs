@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Linq;
 using Xunit;
 
@@ -26,8 +27,10 @@ namespace AppService.Frameworks.Validation.Tests
             order.Qty = 11;
             order.Customer.Age = 200;
             order.Lines.Add(new Line { Qty = 0 });
+            order.Extras = ImmutableArray.Create(new Line { Qty = 0 });
 
             var errors = Validate(order);
+            var asyncErrors = new DralanoValidatorFactory(new InMemoryRepository()).GetValidator<Order>().ValidateAsync(order).Result.Errors;
 
             Assert.Empty(Validate(ValidOrder()));
             Assert.Equal(new[]
@@ -36,7 +39,9 @@ namespace AppService.Frameworks.Validation.Tests
                 "Qty: 'Qty' must be less than or equal to '10'.",
                 "Customer.Age: 'Age' must be less than or equal to '120'.",
                 "Lines[1].Qty: 'Qty' must be greater than or equal to '1'.",
+                "Extras[0].Qty: 'Qty' must be greater than or equal to '1'.",
             }, errors);
+            Assert.Equal(errors, asyncErrors.Select(e => e.PropertyName + ": " + e.ErrorMessage));
         }
 
         [Fact]
@@ -63,6 +68,8 @@ namespace AppService.Frameworks.Validation.Tests
             var order = ValidOrder();
             order.Paid = false;
             order.Qty = 50;
+            order.Customer.Age = 200;
+            order.Lines[0].Qty = 0;
 
             Assert.Empty(Validate(order));
         }
