@@ -66,7 +66,7 @@ namespace AppService.Frameworks.Validation
         /// </summary>
         public static CommandResult Success()
         {
-            return new CommandResult(true, null, new int?());
+            return new CommandResult(true, null, null);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace AppService.Frameworks.Validation
         /// </summary>
         public static CommandResult Success(ValidationResults result)
         {
-            return new CommandResult(true, result, new int?());
+            return new CommandResult(true, result, null);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace AppService.Frameworks.Validation
                 result.Errors.Add(new ValidationResult(message));
             }
 
-            return new CommandResult(false, result, new int?());
+            return new CommandResult(false, result, null);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace AppService.Frameworks.Validation
         /// </summary>
         public static CommandResult<T> Success<T>(T result)
         {
-            return new CommandResult<T>(true, (ValidationResults)null, result, new int?());
+            return new CommandResult<T>(true, null, result, null);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace AppService.Frameworks.Validation
         /// </summary>
         public static CommandResult<T> Success<T>(T result, ValidationResults validationResult)
         {
-            return new CommandResult<T>(true, validationResult, result, new int?());
+            return new CommandResult<T>(true, validationResult, result, null);
         }
 
         /// <summary>
@@ -181,9 +181,9 @@ namespace AppService.Frameworks.Validation
                 // errors. Error codes and values are not carried over.
                 isSuccess = isSuccess && result.IsSuccess;
 
-                foreach (var won in result.ValidationResult.Errors)
+                foreach (var error in result.ValidationResult.Errors)
                 {
-                    combinedValidationResult.Errors.Add(won);
+                    combinedValidationResult.Errors.Add(error);
                 }
             }
 
