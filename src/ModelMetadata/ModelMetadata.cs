@@ -399,15 +399,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableBoolFieldRule;
-            var otherRule2 = otherRule as IBoolFieldRule;
+            var nonNullableOtherRule = otherRule as IBoolFieldRule;
             NullableBoolFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableBoolFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableBoolFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableBoolFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
 
             }
             else
@@ -443,15 +443,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableGuidFieldRule;
-            var otherRule2 = otherRule as IGuidFieldRule;
+            var nonNullableOtherRule = otherRule as IGuidFieldRule;
             NullableGuidFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableGuidFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableGuidFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableGuidFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
             }
             else
             {
@@ -484,15 +484,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableDateTimeFieldRule;
-            var otherRule2 = otherRule as IDateTimeFieldRule;
+            var nonNullableOtherRule = otherRule as IDateTimeFieldRule;
             NullableDateTimeFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableDateTimeFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableDateTimeFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableDateTimeFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
             }
             else
             {
@@ -538,15 +538,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableIntegerFieldRule;
-            var otherRule2 = otherRule as IIntegerFieldRule;
+            var nonNullableOtherRule = otherRule as IIntegerFieldRule;
             NullableIntegerFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableIntegerFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableIntegerFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableIntegerFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
             }
             else
             {
@@ -579,15 +579,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableShortFieldRule;
-            var otherRule2 = otherRule as IShortFieldRule;
+            var nonNullableOtherRule = otherRule as IShortFieldRule;
             NullableShortFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableShortFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableShortFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableShortFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
             }
             else
             {
@@ -620,15 +620,15 @@ namespace AppService.Frameworks.Validation.ModelMetadata
             }
 
             var nullableOtherRule = otherRule as INullableLongFieldRule;
-            var otherRule2 = otherRule as ILongFieldRule;
+            var nonNullableOtherRule = otherRule as ILongFieldRule;
             NullableLongFieldRule<T> rule = null;
             if (nullableOtherRule != null)
             {
                 rule = new NullableLongFieldRule<T>(exprDest, nullableOtherRule, conditionFunc);
             }
-            else if (otherRule2 != null)
+            else if (nonNullableOtherRule != null)
             {
-                rule = new NullableLongFieldRule<T>(exprDest, otherRule2, conditionFunc);
+                rule = new NullableLongFieldRule<T>(exprDest, nonNullableOtherRule, conditionFunc);
             }
             else
             {
