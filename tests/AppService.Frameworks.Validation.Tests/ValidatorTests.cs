@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace AppService.Frameworks.Validation.Tests
@@ -20,7 +21,7 @@ namespace AppService.Frameworks.Validation.Tests
         }
 
         [Fact]
-        public void Validate_BuildsRulesFromMetadata()
+        public async Task Validate_BuildsRulesFromMetadata()
         {
             var order = ValidOrder();
             order.Name = "";
@@ -30,7 +31,7 @@ namespace AppService.Frameworks.Validation.Tests
             order.Extras = ImmutableArray.Create(new Line { Qty = 0 });
 
             var errors = Validate(order);
-            var asyncErrors = new DralanoValidatorFactory(new InMemoryRepository()).GetValidator<Order>().ValidateAsync(order).Result.Errors;
+            var asyncErrors = (await new DralanoValidatorFactory(new InMemoryRepository()).GetValidator<Order>().ValidateAsync(order)).Errors;
 
             Assert.Empty(Validate(ValidOrder()));
             Assert.Equal(new[]
